@@ -1,0 +1,28 @@
+using Steamworks.Data;
+using UnityEngine;
+
+public class LobbySaver : MonoBehaviour
+{
+public static LobbySaver instance;
+
+public Steamworks.Data.Lobby? CurrentLobby = null;
+void Awake()
+{
+ if(instance == null)
+ {
+ instance = this;
+ }else
+ {
+ Destroy(gameObject);
+ }
+ DontDestroyOnLoad(gameObject);
+}
+private void OnApplicationQuit()
+{
+   Disconnect();
+}
+private void Disconnect()
+{
+   CurrentLobby?.Leave();
+}
+}

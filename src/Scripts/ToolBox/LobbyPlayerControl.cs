@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class PlayerLobbyControl : MonoBehaviour
+{
+    public void KickPlayer(){
+
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class nextscene : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}
