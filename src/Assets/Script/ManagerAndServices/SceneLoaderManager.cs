@@ -9,7 +9,6 @@ using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Random = UnityEngine.Random;
 
 public class SceneLoaderManager : NetworkBehaviour
 {
