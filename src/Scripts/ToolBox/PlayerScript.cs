@@ -73,9 +73,14 @@ public class PlayerScript : NetworkBehaviour
     [ServerRpc]
     private void JumpAndGravityServerRPC(Vector3 verticalVelocity){
         player.Move(verticalVelocity);
+        GroundedClientRpc(player.isGrounded);
+    }
+    [ClientRpc]
+    private void GroundedClientRpc(bool grounded){
+        isGrounded=grounded;
     }
     private void GroundCheck(){
-         isGrounded=player.isGrounded;
+         if(IsServer) isGrounded=player.isGrounded;
     }
     private void Move(){
         horizontal = Input.GetAxisRaw("Horizontal");

@@ -16,6 +16,7 @@ public class SceneLoaderManager : NetworkBehaviour
 	[SerializeField] private GameObject LoadingPanel;
 	public static SceneLoaderManager instance;
 	[SerializeField] private GameObject playerReference;
+	private List<ulong> loadedClients = new List<ulong>();
 
 
 	private void Awake()
@@ -44,13 +45,15 @@ public class SceneLoaderManager : NetworkBehaviour
 
 	private void SceneLoadComplete(ulong clientId, string sceneName, LoadSceneMode loadSceneMode)
 	{
-		playersSliders[clientId].value = 1;
+		loadedClients.Add(clientId);
+		playersSliders[loadedClients.Count - 1].value = 1;
 	}
 
 
 	private void SceneStartedLoading(ulong clientId, string sceneName, LoadSceneMode loadSceneMode,
 		AsyncOperation asyncOperation)
 	{
+		loadedClients.Clear();
 		foreach (var slider in playersSliders)
 		{
 			slider.gameObject.SetActive(false);
