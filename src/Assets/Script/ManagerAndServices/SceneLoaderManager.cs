@@ -16,7 +16,7 @@ public class SceneLoaderManager : NetworkBehaviour
 	[SerializeField] private GameObject LoadingPanel;
 	public static SceneLoaderManager instance;
 	[SerializeField] private GameObject playerReference;
-	private List<ulong> loadedClients = new List<ulong>();
+	private int loadedClients;
 
 
 	private void Awake()
@@ -45,15 +45,14 @@ public class SceneLoaderManager : NetworkBehaviour
 
 	private void SceneLoadComplete(ulong clientId, string sceneName, LoadSceneMode loadSceneMode)
 	{
-		loadedClients.Add(clientId);
-		playersSliders[loadedClients.Count - 1].value = 1;
+		playersSliders[loadedClients++].value = 1;
 	}
 
 
 	private void SceneStartedLoading(ulong clientId, string sceneName, LoadSceneMode loadSceneMode,
 		AsyncOperation asyncOperation)
 	{
-		loadedClients.Clear();
+		loadedClients = 0;
 		foreach (var slider in playersSliders)
 		{
 			slider.gameObject.SetActive(false);
