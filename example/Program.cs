@@ -233,6 +233,6 @@ GameObject[] GamePlay()
 	camera.tag = "MainCamera";
 	var buttons = Make("Buttons");
 	Button(buttons, "Menu", buttons.AddComponent<BacktoMainMenu>().LoadMainMenu);
-	Button(buttons, "Back", buttons.AddComponent<scripto>().pressed);
+	Button(buttons, "Back", buttons.AddComponent<BackToPreviousScene>().pressed);
 	return new[] { camera, buttons };
 }

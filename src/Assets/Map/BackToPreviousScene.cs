@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-public class scripto : MonoBehaviour
+public class BackToPreviousScene : MonoBehaviour
 {
 	
 	    public void pressed()
