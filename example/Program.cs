@@ -169,7 +169,7 @@ GameObject Player()
 	Add<CharacterController>(player);
 	Add<PlayerScript>(player, "myCamera", Add<CinemachineFreeLook>(Make("FreeLook", player)));
 	Add<BulletsSpawner>(player, "BullerPrefab", bullet, "speed", 20f);
-	Add<networrrrrrk>(player);
+	Add<NetworkSpawnLogger>(player);
 	return player;
 }
 
