@@ -47,7 +47,7 @@ public class ChatManager : MonoBehaviour
         g.GetComponent<TextMeshProUGUI>().text = msg;
         g.GetComponent<TextMeshProUGUI>().color = _systemTextcolor;
     }
-    private void SendPlayerMessag(string msg, Friend friend)
+    private void SendPlayerMessage(string msg, Friend friend)
     {
         GameObject g = Instantiate(_messagePrefab, _messagesContainer.transform);
         g.GetComponent<TextMeshProUGUI>().text = friend.Name + ": " + msg;
@@ -62,7 +62,7 @@ public class ChatManager : MonoBehaviour
 
     private void OnGameMessageReceived(Lobby lobby, Friend friend, string msg)
     {
-        SendPlayerMessag(msg, friend);
+        SendPlayerMessage(msg, friend);
     }
 
     private void OnLobbyInvite(Friend friend, Lobby lobby)
