@@ -78,10 +78,10 @@ public class SceneLoaderManager : NetworkBehaviour
 			}
 		}
 
-		StartCoroutine(act());
+		StartCoroutine(HideLoadingPanel());
 	}
 
-	private IEnumerator act()
+	private IEnumerator HideLoadingPanel()
 	{
 	
 		yield return new WaitForSeconds(0.4f);
