@@ -15,12 +15,12 @@ public class ConnectedClients : NetworkBehaviour
         NetworkManager.Singleton.OnClientConnectedCallback -= PlayerConnected;
     }
 
-    private void PlayerConnected(ulong obj)
+    private void PlayerConnected(ulong clientId)
     {
         Debug.Log("I connected");
         if(NetworkManager.Singleton.IsHost){
             Debug.Log("I connected");
-            ClientRpcParams clientRpcParams=new ClientRpcParams{Send=new ClientRpcSendParams{TargetClientIds=new ulong[]{obj}}};
+            ClientRpcParams clientRpcParams=new ClientRpcParams{Send=new ClientRpcSendParams{TargetClientIds=new ulong[]{clientId}}};
             GetPlayerDataClientRPC(clientRpcParams);
         }
     }
