@@ -55,7 +55,6 @@ public class SteamCallbacksManager : MonoBehaviour
 	public void JoinLobby(Lobby lobby, SteamId id)
 	{
 		lobby.Join();
-		return;
 	}
 
 	public void LeaveLobby()
