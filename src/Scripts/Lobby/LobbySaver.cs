@@ -5,7 +5,7 @@ public class LobbySaver : MonoBehaviour
 {
 public static LobbySaver instance;
 
-public Steamworks.Data.Lobby? CurrentLobby = null;
+public Lobby? CurrentLobby = null;
 void Awake()
 {
  if(instance == null)
