@@ -57,7 +57,7 @@ public class ChatManager : MonoBehaviour
 
     private void OnGameLobbyJoinRequested(Lobby lobby, SteamId id)
     {
-        SendSystemMessage($" You are trying to connect to a lobby.");
+        SendSystemMessage(" You are trying to connect to a lobby.");
     }
 
     private void OnGameMessageReceived(Lobby lobby, Friend friend, string msg)
@@ -67,7 +67,7 @@ public class ChatManager : MonoBehaviour
 
     private void OnLobbyInvite(Friend friend, Lobby lobby)
     {
-        SendSystemMessage(friend.Name + $" invited you to their lobby  ");
+        SendSystemMessage(friend.Name + " invited you to their lobby  ");
     }
 
     private void OnLobbyMemberLeave(Lobby lobby, Friend friend)
@@ -82,7 +82,7 @@ public class ChatManager : MonoBehaviour
 
     private void OnLobbyEntered(Lobby lobby)
     {
-        SendSystemMessage($"You joined the lobby");
+        SendSystemMessage("You joined the lobby");
     }
 
     private void OnLobbyCreated(Result result, Lobby lobby)
@@ -93,7 +93,7 @@ public class ChatManager : MonoBehaviour
         }
 
 
-        SendSystemMessage($"Lobby has been created");
+        SendSystemMessage("Lobby has been created");
     }
 
     // Update is called once per frame
