@@ -7,7 +7,7 @@ using Xunit;
 public class GameTests
 {
 	[Theory]
-	// Jobs 1 to 15 of the plan, then the rules that they rest on.
+	// One case per job, then the rules that they rest on.
 	[InlineData("", "MainMenu; network off")]
 	[InlineData("create", "I connected\nI connected\nI connected\nME   76561198000000001\n== MainMenu; network host; clipboard \n" +
 		"lobby 109775240000000001: owner ME, members ME of 5, public True, joinable True, name Random Cool Lobby",
